@@ -65,6 +65,7 @@ public static class CloudSave
 
 	private static void GPReceiveSnapshot(GP_SpanshotLoadResult result)
 	{
+		_cloudInitialized = true;
 		if(result.IsSucceeded)
 		{
 			byte[] bytes = result.Snapshot.bytes;

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HoleData : ScriptableObject
+{
+	public int Stars;
+	public bool SecretFound;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TerrainTile : MonoBehaviour
+{
+	public enum ETileType
+	{
+		Sand,
+		LongGrass,
+		Other
+	}
+}

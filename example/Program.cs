@@ -73,7 +73,7 @@ foreach(SecretObjectSpawner spawner in Object.FindObjectsOfType<SecretObjectSpaw
 	spawner.gameObject.SendMessage("OnDrawGizmos");
 }
 Application.isPlaying = true;
-GameObject[] scene = Object.FindObjectsOfType<Component>().Select(c => c.gameObject).Distinct().ToArray();
+GameObject[] scene = LiveObjects();
 foreach(string message in new string[] { "Awake", "OnEnable", "Start" })
 {
 	foreach(GameObject gameObject in scene)
@@ -89,10 +89,10 @@ foreach(SecretObject collectible in Object.FindObjectsOfType<SecretObject>().Whe
 }
 smash.OnTriggerEnter(ballCollider);
 
+Time.deltaTime = 0.1f;
 for(int frame = 0; frame < 40; frame ++)
 {
-	Time.deltaTime = 0.1f;
-	foreach(GameObject gameObject in Object.FindObjectsOfType<Component>().Select(c => c.gameObject).Distinct().ToArray())
+	foreach(GameObject gameObject in LiveObjects())
 	{
 		gameObject.SendMessage("Update");
 	}
@@ -104,3 +104,8 @@ Debug.Log("secret hole unlocked: " + secretHole.SecretFound);
 Debug.Log("crate gone: " + (Object.FindObjectsOfType<SmashObject>().Length == 0) + ", splinters playing: " + splinters.isPlaying);
 Debug.Log("block's parent: " + block.transform.parent.gameObject.name);
 Debug.Log("windmill blades' rotation: " + windmill.SpinTarget.localRotation);
+
+GameObject[] LiveObjects()
+{
+	return Object.FindObjectsOfType<Component>().Select(c => c.gameObject).Distinct().ToArray();
+}

@@ -26,10 +26,11 @@ public static class PlayerData
 		GameData gd = GameScene.Instance.GameData;
 		for(int i = 0; i < gd.Courses.Length; i ++)
 		{
-			string[] holes = new string[gd.Courses[i].Holes.Length];
+			HoleData[] holeData = gd.Courses[i].Holes;
+			string[] holes = new string[holeData.Length];
 			for(int h = 0; h < holes.Length; h ++)
 			{
-				holes[h] = gd.Courses[i].Holes[h].Stars + "," + (gd.Courses[i].Holes[h].SecretFound ? 1 : 0);
+				holes[h] = holeData[h].Stars + "," + (holeData[h].SecretFound ? 1 : 0);
 			}
 			string course = string.Join("|", holes);
 			PlayerPrefs.SetString("course_" + i, course);

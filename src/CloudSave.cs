@@ -23,10 +23,11 @@ public static class CloudSave
 	private static bool SyncedDeviceData = false;
 
 	private static int _cachedStars = 0;
+	private static int _cloudStars = 0;
 
 	/// <summary>
 	/// Called on both connect and disconnect; the IsConnected check makes a disconnect a no-op.
-	/// Handlers are added on every connected call, so repeated logins stack them.
+	/// Handlers are removed before they are added, so repeated logins do not stack them.
 	/// </summary>
 	public static void Login()
 	{
@@ -35,6 +36,9 @@ public static class CloudSave
 			return;
 		}
 
+		GooglePlaySavedGamesManager.ActionGameSaveResult -= GPGameSaveResult;
+		GooglePlaySavedGamesManager.ActionGameSaveLoaded -= GPReceiveSnapshot;
+		GooglePlaySavedGamesManager.ActionConflict -= GPConflict;
 		GooglePlaySavedGamesManager.ActionGameSaveResult += GPGameSaveResult;
 		GooglePlaySavedGamesManager.ActionGameSaveLoaded += GPReceiveSnapshot;
 		GooglePlaySavedGamesManager.ActionConflict += GPConflict;
@@ -68,6 +72,8 @@ public static class CloudSave
 		_cloudInitialized = true;
 		if(result.IsSucceeded)
 		{
+			// GPCommit stores the star count as the snapshot's played time.
+			_cloudStars = (int)result.Snapshot.meta.TotalPlayedTime;
 			byte[] bytes = result.Snapshot.bytes;
 			Dictionary<string, string> _recoveredData = ByteArrayToDictionnary(bytes);
 			if(_recoveredData != null)
@@ -96,9 +102,9 @@ public static class CloudSave
 				GameData.TetheredToCloud = true;
 				SyncedDeviceCloudData = SyncedDeviceData = true;
 			}
-
-			OnCloudInit();
 		}
+
+		OnCloudInit();
 	}
 
 
@@ -147,9 +153,8 @@ public static class CloudSave
 		dataString = dataString.Replace('@', '|');
 
 		// first we process important data - namely, the amount of stars a player has
-		int numStars = 0;
-		// Only the "misc" entry carries stars. For every other key numStars stays 0, so the
-		// comparisons below treat those entries as having no stars.
+		int numStars = _cloudStars;
+		// Only the "misc" entry carries stars; every other key takes the snapshot's star count.
 		if(dataKey == "misc")
 		{
 			String[] miscData = dataString.Split(';');
@@ -181,9 +186,9 @@ public static class CloudSave
 					_cloudSyncBuffer = new Dictionary<string, string>();
 					_cloudSyncBuffer[dataKey] = dataString;
 
-					// The popup is shown now if the splash scene is not loaded; otherwise it waits
+					// The popup is shown now if the splash scene is loaded; otherwise it waits
 					// for the splash scene event.
-					if(!GameUI.Instance.LoadedSplashScene)
+					if(GameUI.Instance.LoadedSplashScene)
 					{
 						HandleUIReady();
 					}

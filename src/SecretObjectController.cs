@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 public class SecretObjectController : MonoBehaviour
 {
@@ -44,9 +45,9 @@ public class SecretObjectController : MonoBehaviour
 		{
 			string str = PlayerPrefs.GetString(SecretKey);
 			int numFound = 0;
-			// The save is one character per Id, '1' meaning found. A string longer than Count
-			// would index past the list.
-			for(int i = 0; i < str.Length; i ++)
+			// The save is one character per Id, '1' meaning found. Characters past Count are
+			// ignored, e.g. from a build with more collectibles.
+			for(int i = 0; i < str.Length && i < Count; i ++)
 			{
 				char c = str[i];
 				if(c == '1')
@@ -83,11 +84,11 @@ public class SecretObjectController : MonoBehaviour
 			}
 
 			// Cloud data is taken only when it holds at least as many found items as local data.
-			// Even then, flags are only ever set to true, so local finds are never cleared.
+			// Even then, flags are only ever set to true, and the merged flags are saved, so local
+			// finds are never cleared.
 			if (numFoundInCloud >= GetNumFound())
 			{
-				PlayerPrefs.SetString(Key, data);
-				for (int i = 0; i < data.Length; i++)
+				for (int i = 0; i < data.Length && i < _foundObjects.Count; i++)
 				{
 					char c = data[i];
 					if (c == '1')
@@ -95,6 +96,7 @@ public class SecretObjectController : MonoBehaviour
 						_foundObjects[i] = true;
 					}
 				}
+				PlayerPrefs.SetString(Key, string.Concat(_foundObjects.Select(found => found ? '1' : '0')));
 			}
 		}
 	}

@@ -58,8 +58,11 @@ public class SecretObjectSpawner : MonoBehaviour {
 					else
 					{
 						Gizmos.color = new Color(0, 1f, 1f);
-						Gizmos.matrix.SetTRS(Vector3.one, transform.rotation, Vector3.one);
-						Gizmos.DrawCube(transform.position, transform.localScale);
+						// Gizmos.matrix returns a copy, so the matrix is set whole.
+						Matrix4x4 cubeMatrix = new Matrix4x4();
+						cubeMatrix.SetTRS(transform.position, transform.rotation, Vector3.one);
+						Gizmos.matrix = cubeMatrix;
+						Gizmos.DrawCube(Vector3.zero, transform.localScale);
 					}
 					// Only the first matching controller is previewed.
 					return;

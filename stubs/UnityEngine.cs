@@ -249,6 +249,7 @@ namespace UnityEngine
 	public record struct Vector3(float x, float y, float z)
 	{
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 
 		public static Vector3 operator *(Vector3 v, float d)
 		{
@@ -318,7 +319,7 @@ namespace UnityEngine
 
 		public static void DrawCube(Vector3 center, Vector3 size)
 		{
-			Debug.Log("gizmo cube " + color + " at " + center + ", size " + size);
+			Debug.Log("gizmo cube " + color + " at " + center + ", size " + size + ", " + matrix);
 		}
 	}
 

@@ -201,6 +201,13 @@ public class GameTests : IDisposable
 		Assert.Equal("putts:7", PlayerPrefs.GetString("stats"));
 		Assert.Equal(2, hunt.GetNumFound());
 		Assert.True(GameData.TetheredToCloud);
+
+		// A tethered device with fewer stars takes the cloud's courses too.
+		Holes[0].Stars = 1;
+		PlayerPrefs.DeleteAll();
+		GameData.TetheredToCloud = true;
+		SignIn();
+		Assert.Equal(3, Holes[0].Stars);
 	}
 
 	[Fact]
@@ -234,6 +241,7 @@ public class GameTests : IDisposable
 		Holes[0].Stars = 0;
 		Holes[1].Stars = 3;
 		PlayerPrefs.DeleteAll();
+		UI.LoadedSplashScene = true;
 		Assert.Single(Lines(Output(SignIn), "popup: Progress was found in the cloud. Load it on this device? [Yes] [No]"));
 		bool synced = false;
 		Action onSynced = () => synced = true;
@@ -243,11 +251,11 @@ public class GameTests : IDisposable
 		Assert.True(synced);
 		Assert.Equal(new[] { 1, 0, 0 }, Holes.Select(h => h.Stars));
 
-		// With the splash scene loaded, the prompt waits for its event.
+		// Before the splash scene has loaded, the prompt waits for its event.
 		Holes[0].Stars = 0;
 		Holes[1].Stars = 3;
 		PlayerPrefs.DeleteAll();
-		UI.LoadedSplashScene = true;
+		UI.LoadedSplashScene = false;
 		Assert.Empty(Lines(Output(SignIn), "popup"));
 		Assert.Single(Lines(Output(UI.SplashSceneLoaded), "popup"));
 		UI.OnPopupNo();
@@ -329,8 +337,13 @@ public class GameTests : IDisposable
 		hunt.ResolveDataFromCloud("secrets:secrets_Egypt", "000");
 		Assert.Equal("010", PlayerPrefs.GetString("secrets_Egypt"));
 		hunt.ResolveDataFromCloud("secrets:secrets_Egypt", "101");
-		Assert.Equal("101", PlayerPrefs.GetString("secrets_Egypt"));
+		Assert.Equal("111", PlayerPrefs.GetString("secrets_Egypt"));
 		Assert.Equal(3, hunt.GetNumFound());
+
+		// A build with more collectibles saved a longer string.
+		hunt.ResolveDataFromCloud("secrets:secrets_Egypt", "1111");
+		PlayerPrefs.SetString("secrets_Egypt", "0101");
+		Assert.Equal(1, Hunt("secrets_Egypt", Egypt).GetNumFound());
 	}
 
 	[Fact]

@@ -6,10 +6,10 @@ using DarkTonic.MasterAudio;
 /// </summary>
 public class Windmill : MonoBehaviour
 {
-	[DarkTonic.MasterAudio.SoundGroupAttribute]
+	[SoundGroup]
 	public string CreakSound;
 
-	[DarkTonic.MasterAudio.SoundGroupAttribute]
+	[SoundGroup]
 	public string SpinLoopSound;
 
 	public Vector3 SpinAxis = new Vector3(1f, 0f, 0f);
@@ -36,7 +36,7 @@ public class Windmill : MonoBehaviour
 
 	private float _degreesSinceLastSound = 0;
 
-	private DarkTonic.MasterAudio.SoundGroupVariation _loopSound;
+	private SoundGroupVariation _loopSound;
 
 	private void OnEnable()
 	{

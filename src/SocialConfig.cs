@@ -13,8 +13,8 @@ public class SocialConfig : ScriptableObject
 
 	public void Init()
 	{
-		UM_GameServiceManager.OnPlayerConnected += new Action(OnPlayerConnected);
-		UM_GameServiceManager.OnPlayerDisconnected += new Action(OnPlayerDisconnected);
+		UM_GameServiceManager.OnPlayerConnected += OnPlayerConnected;
+		UM_GameServiceManager.OnPlayerDisconnected += OnPlayerDisconnected;
 
 		// CloudSave.Login runs on each connection status change.
 		OnConnectionStatusEvent += CloudSave.Login;

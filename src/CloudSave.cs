@@ -75,10 +75,10 @@ public static class CloudSave
 			// GPCommit stores the star count as the snapshot's played time.
 			_cloudStars = (int)result.Snapshot.meta.TotalPlayedTime;
 			byte[] bytes = result.Snapshot.bytes;
-			Dictionary<string, string> _recoveredData = ByteArrayToDictionnary(bytes);
-			if(_recoveredData != null)
+			Dictionary<string, string> recoveredData = ByteArrayToDictionnary(bytes);
+			if(recoveredData != null)
 			{
-				foreach(KeyValuePair<string, string> pair in _recoveredData)
+				foreach(KeyValuePair<string, string> pair in recoveredData)
 				{
 					ReceiveCloudData(pair.Key, pair.Value);
 				}
